@@ -1,0 +1,5 @@
+namespace TELVAREN.BravaFen.Runner.Service.EventArguments
+{
+    // Declare the delegate (if using non-generic pattern).
+    public delegate void RecordStatusEventHandler(object source, RecordStatusEventArgs args);
+}

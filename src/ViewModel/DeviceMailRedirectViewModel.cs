@@ -1,0 +1,103 @@
+using System;
+using System.Windows;
+using System.Windows.Input;
+using System.Drawing.Imaging;
+using System.Windows.Controls;
+using System.Windows.Interop;
+using TELVAREN.BravaFen.Runner.Api;
+using TELVAREN.BravaFen.Runner.Utils;
+using log4net;
+
+namespace TELVAREN.BravaFen.Runner.ViewModel
+{
+    /// <summary>
+    /// Confirms the e-mail address before registration, then asks the registration API to register
+    /// the device.
+    /// </summary>
+    public class DeviceMailRedirectViewModel : ViewModelBase
+    {
+        protected static readonly ILog log = LogManager.GetLogger(typeof(DeviceMailRedirectViewModel));
+
+        public event EventHandler<DeviceRegisterDataModel> ChangedEmailEvt;
+
+        public event EventHandler<RegDeviceData> DeviceRegisteredEvent;
+
+        private DeviceRegisterDataModel _deviceRegisterDataModel = null;
+        public DeviceRegisterDataModel deviceRegisterDataModel
+        {
+            get { return _deviceRegisterDataModel; }
+            // The value must not be null; its EmailAddress replaces the shown address only when it
+            // is non-empty.
+            set
+            {
+                _deviceRegisterDataModel = value;
+                if (!string.IsNullOrEmpty(_deviceRegisterDataModel.EmailAddress))
+                {
+                    this.EmailAddress = _deviceRegisterDataModel.EmailAddress;
+                }
+
+            }
+        }
+
+        public DeviceMailRedirectViewModel()
+        {
+        }
+
+        private string _emailAddress;
+        public string EmailAddress
+        {
+            get { return _emailAddress; }
+            set
+            {
+                _emailAddress = value;
+                this.OnPropertyChanged("EmailAddress");
+            }
+        }
+
+        public ICommand ChangeEmailCommand
+        {
+            get
+            {
+                return new RelayCommand(OnChangeEmail);
+            }
+        }
+
+        void OnChangeEmail(object obj)
+        {
+            this.ChangedEmailEvt?.Invoke(this, deviceRegisterDataModel);
+        }
+
+        /// <summary>
+        /// async void means exceptions here cannot be awaited by callers. DeviceRegisteredEvent is
+        /// raised with IsRegistered set to true on both branches, and a failed request gives an
+        /// empty token.
+        /// </summary>
+        public async void PerformRegistration()
+        {
+            var response = await ApiModels.RegisterManagerApiModel.DeviceRegisterRequest(deviceRegisterDataModel.EmailAddress, deviceRegisterDataModel.DeviceId, deviceRegisterDataModel.DeviceName);
+            if (response.IsSuccessStatusCode)
+            {
+                Console.WriteLine("device register success");
+                var tokenData = await ApiModels.RegisterManagerApiModel.GenerateToken(deviceRegisterDataModel.DeviceId);
+                // This assumes the token response content is a TokenData; any other type gives a
+                // null reference here.
+                RegDeviceData regDeviceData = new RegDeviceData { IsRegistered = true, DeviceId = deviceRegisterDataModel.DeviceId, DeviceToken = (tokenData.Content as TokenData).token };
+                this.DeviceRegisteredEvent?.Invoke(this, regDeviceData);
+            }
+            else
+            {
+                RegDeviceData regDeviceData = new RegDeviceData { IsRegistered = true, DeviceId = deviceRegisterDataModel.DeviceId, DeviceToken = "" };
+                this.DeviceRegisteredEvent?.Invoke(this, regDeviceData);
+            }
+        }
+
+
+    }
+
+    public class DeviceRegisterDataModel
+    {
+        public string EmailAddress;
+        public string DeviceName;
+        public string DeviceId;
+    }
+}

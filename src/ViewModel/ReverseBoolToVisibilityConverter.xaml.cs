@@ -1,0 +1,24 @@
+using System;
+using System.Windows;
+using System.Windows.Data;
+
+namespace TELVAREN.BravaFen.Runner.ViewModel
+{
+    public class ReverseBoolToVisibilityConverter : IValueConverter
+    {
+        public object Convert(object value, System.Type targetType,
+            object parameter, System.Globalization.CultureInfo culture)
+        {
+            bool param = (bool)value;
+            // True gives Visible and false gives Hidden, so a hidden element still takes up layout
+            // space.
+            return param == true ? Visibility.Visible : Visibility.Hidden;
+        }
+
+        public object ConvertBack(object value, System.Type targetType,
+                      object parameter, System.Globalization.CultureInfo culture)
+        {
+            return true;
+        }
+    }
+}
