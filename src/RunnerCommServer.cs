@@ -158,11 +158,11 @@ namespace TELVAREN.BravaFen.Runner
                         {
                             OnPeopleCountAnalysisRespEvt?.Invoke(this, new Tuple<long, long>(frame.timestamp, frame.peopleCount));
                         }
-                        else if(frame.mlFeatId == (int)MLFEAT_TYPE.AUDIO_ANALYSIS)
+                        else if(frame.mlFeatId == (int)MLFEAT_TYPE.AUDIO_APP)
                         {
                             OnAudioAnalysisRespEvt?.Invoke(this, new Tuple<long, string>(frame.timestamp, frame.audioAnalysis));
                         }
-                        else if(frame.mlFeatId == (int)MLFEAT_TYPE.FACE_MASK_VIOLATION)
+                        else if(frame.mlFeatId == (int)MLFEAT_TYPE.FACE_MASK_DETECTION_APP)
                         {
                             OnFaceMaskViolationRespEvt?.Invoke(this, new Tuple<long, bool>(frame.timestamp, frame.faceMaskViolation));
                         }

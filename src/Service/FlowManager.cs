@@ -30,10 +30,10 @@ namespace TELVAREN.BravaFen.Runner.Service
         public event EventHandler onGetDeviceRequest;
 
         /// <summary>
-        /// True only while the handler exists and reports CONNECTED; a handler that is still
+        /// True only while the handler exists and reports Connected; a handler that is still
         /// connecting counts as not connected.
         /// </summary>
-        public bool isConnected => ConnectionHandler != null && ConnectionHandler.State == SocketIOClient.SocketIOState.CONNECTED;
+        public bool isConnected => ConnectionHandler != null && ConnectionHandler.State == SocketIOClient.SocketIOState.Connected;
 
         internal void Initialize()
         {

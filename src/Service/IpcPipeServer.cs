@@ -62,7 +62,7 @@ namespace TELVAREN.BravaFen.Runner.Service
 
             // Allows one instance, so only one client may attach to this pipe name; message mode
             // with 64 KB in and out buffers.
-            namedPipeServer = new NamedPipeServerStream(PipeName, PipeDirection.InOut, 1,
+            namedPipeServer = NamedPipeServerStreamAcl.Create(PipeName, PipeDirection.InOut, 1,
                 PipeTransmissionMode.Message, PipeOptions.Asynchronous, 65536, 65536, ps);
             streamReader = new StreamReader(namedPipeServer);
             backgroundWorker = new BackgroundWorker();

@@ -25,7 +25,7 @@ namespace TELVAREN.BravaFen.Runner.View
         /// </summary>
         private BackgroundWorker devMgrInitWorker = new BackgroundWorker();
         private BravaFenViewModel BravaFenViewModel;
-        private Hardcodet.Wpf.TaskbarNotification.TaskbarIcon tbi;
+        private H.NotifyIcon.TaskbarIcon tbi;
         private DeviceManager _deviceManager;
         private UpdaterDlUtil updaterDlUtil;
         private ContextMenu menu;
@@ -60,12 +60,13 @@ namespace TELVAREN.BravaFen.Runner.View
 
             FontFamily = Application.Current.Resources["Poppins"] as FontFamily;
 
-            tbi = new Hardcodet.Wpf.TaskbarNotification.TaskbarIcon();
+            tbi = new H.NotifyIcon.TaskbarIcon();
             // Pack URI into this assembly's own resources; a missing icon makes GetResourceStream
             // return null and the next line throw.
             var rm = System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/" +
             System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Icon/BravaFen24x24.ico"));
             tbi.Icon = new System.Drawing.Icon(rm.Stream);
+            tbi.ForceCreate(false);
             tbi.TrayMouseDoubleClick += Tbi_TrayMouseDoubleClick;
             // Left click and double click both go to HandleTrayClick, so one double click can
             // toggle the window twice.

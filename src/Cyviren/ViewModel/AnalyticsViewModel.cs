@@ -2,7 +2,6 @@ using TELVAREN.BravaFen.Runner.Api;
 using TELVAREN.BravaFen.Runner.ApiModels;
 using TELVAREN.BravaFen.Runner.Service.EventArguments;
 using TELVAREN.BravaFen.Runner.Utils;
-using Hardcodet.Wpf.TaskbarNotification;
 using System;
 using System.Windows.Input;
 

@@ -1,7 +1,6 @@
 using TELVAREN.BravaFen.Runner.ApiModels;
 using TELVAREN.BravaFen.Runner.Service.EventArguments;
 using TELVAREN.BravaFen.Runner.Utils;
-using Hardcodet.Wpf.TaskbarNotification;
 using System;
 using System.Linq;
 using System.Windows.Input;

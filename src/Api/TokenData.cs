@@ -1,0 +1,7 @@
+namespace TELVAREN.BravaFen.Runner.Api
+{
+    public class TokenData
+    {
+        public string token { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the older SocketIOClient API this program was written against; no registry serves it.
+namespace SocketIOClient
+{
+    public enum SocketIOState
+    {
+        None,
+        Connected,
+        Closed
+    }
+}
