@@ -15,14 +15,20 @@ namespace TELVAREN.BravaFen.Runner.ApiModels
     public static class RegisterManagerApiModel
     {
         private static ApiInterface _client;
+        private static string _clientBaseUrl;
 
+        /// <summary>
+        /// Made anew only when the server setting changes.
+        /// </summary>
         internal static ApiInterface Client
         {
             get
             {
-                if (_client == null)
+                string baseUrl = UrlUtils.ApiBaseUrl;
+                if (_client == null || _clientBaseUrl != baseUrl)
                 {
-                    _client = RestService.For<ApiInterface>(UrlUtils.ApiBaseUrl);
+                    _client = RestService.For<ApiInterface>(baseUrl);
+                    _clientBaseUrl = baseUrl;
                 }
                 return _client;
             }

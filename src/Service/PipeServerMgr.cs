@@ -76,9 +76,8 @@ namespace TELVAREN.BravaFen.Runner.Service
 
             // When no launcher matches, the default pair has a null Key and the result is false.
             var pipeSvr = IpcNamedPipeServers.Where(x => x.Key != null && x.Key.TYPE.Equals(_featType)).FirstOrDefault();
-            // True only for a registered launcher whose IsRunning is false; a running launcher
-            // gives false, so StartApp goes on to launch again.
-            var featureRunning = pipeSvr.Key != null && !pipeSvr.Key.IsRunning;
+            // True only for a registered launcher that is running.
+            var featureRunning = pipeSvr.Key != null && pipeSvr.Key.IsRunning;
             return featureRunning;
         }
 

@@ -297,16 +297,14 @@ namespace TELVAREN.BravaFen.Runner.ViewModel
                 return;
             }
 
-            // Every case builds a DeviceManagerViewModel, so the register and mail pages never get
-            // their own view models and their subscription branches are not reached. A value with
-            // no case keeps the old view model but still subscribes to it again.
+            // A value with no case keeps the old view model but still subscribes to it again.
             switch (_view)
             {
                 case APP_VIEW.PAGE_REGISTER:
-                    CurrViewModel = new DeviceManagerViewModel();
+                    CurrViewModel = new DeviceRegisterViewModel();
                     break;
                 case APP_VIEW.PAGE_MAIL_REDIRECTION:
-                    CurrViewModel = new DeviceManagerViewModel();
+                    CurrViewModel = new DeviceMailRedirectViewModel();
                     break;
 
                 case APP_VIEW.PAGE_DEVICE_MGR:

@@ -68,9 +68,8 @@ namespace TELVAREN.BravaFen.Runner.ViewModel
         }
 
         /// <summary>
-        /// async void means exceptions here cannot be awaited by callers. DeviceRegisteredEvent is
-        /// raised with IsRegistered set to true on both branches, and a failed request gives an
-        /// empty token.
+        /// async void means exceptions here cannot be awaited by callers. A failed request raises
+        /// DeviceRegisteredEvent with IsRegistered false and an empty token.
         /// </summary>
         public async void PerformRegistration()
         {
@@ -86,7 +85,7 @@ namespace TELVAREN.BravaFen.Runner.ViewModel
             }
             else
             {
-                RegDeviceData regDeviceData = new RegDeviceData { IsRegistered = true, DeviceId = deviceRegisterDataModel.DeviceId, DeviceToken = "" };
+                RegDeviceData regDeviceData = new RegDeviceData { IsRegistered = false, DeviceId = deviceRegisterDataModel.DeviceId, DeviceToken = "" };
                 this.DeviceRegisteredEvent?.Invoke(this, regDeviceData);
             }
         }

@@ -73,8 +73,8 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.ViewModel
         }
 
         /// <summary>
-        /// deviceRegisterDataModel must be set first. Both branches report IsRegistered = true.
-        /// Only a successful request carries a token; otherwise the token is an empty string.
+        /// deviceRegisterDataModel must be set first. Only a successful request reports
+        /// IsRegistered = true and carries a token; otherwise the token is an empty string.
         /// </summary>
         public async void PerformRegistration()
         {
@@ -86,7 +86,7 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.ViewModel
                 DeviceRegisteredEvent?.Invoke(this, new RegDeviceData() { IsRegistered = true, DeviceId = deviceRegisterDataModel.DeviceId, DeviceToken = (responseToken.Content as TELVAREN.BravaFen.Runner.Api.TokenData).token});
             } else
             {
-                DeviceRegisteredEvent?.Invoke(this, new RegDeviceData() { IsRegistered = true, DeviceId = deviceRegisterDataModel.DeviceId, DeviceToken = "" });
+                DeviceRegisteredEvent?.Invoke(this, new RegDeviceData() { IsRegistered = false, DeviceId = deviceRegisterDataModel.DeviceId, DeviceToken = "" });
             }
         }
     }

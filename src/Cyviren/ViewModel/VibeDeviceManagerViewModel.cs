@@ -128,6 +128,10 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.ViewModel
 
         internal void SetEmailID(string emailID)
         {
+            if (!string.IsNullOrEmpty(emailID))
+            {
+                EmailAddress = emailID;
+            }
         }
 
         private void OnShowAnalytics(object obj)
