@@ -54,6 +54,13 @@ namespace BravaFen.Tests
             await TestEnvironment.Until(() => _socketStates.Contains(false));
             Assert.False(_manager.IsSocketConnected());
             Assert.DoesNotContain(true, _socketStates);
+
+            // A second try after the refusal is reported once, like the first.
+            int refusals = _socketStates.Count;
+            _manager.StartSocketConnection("not-a-token", "stranger-device");
+            await TestEnvironment.Until(() => _socketStates.Count > refusals);
+            await Task.Delay(1000);
+            Assert.Equal(2 * refusals, _socketStates.Count);
             _manager.Terminate();
         }
     }

@@ -152,8 +152,13 @@ namespace TELVAREN.BravaFen.Runner.Service
                 // Start runs before the handlers are attached, so an event raised during Start can
                 // be missed.
                 ConnectionHandler.Start(UrlUtils.BravaFenSocket_URL, deviceToken);
-                // These handlers are attached every time this branch runs, so repeated reconnects
-                // add duplicate subscriptions and each event fires once per earlier attempt.
+                // This branch runs on every reconnect, so each handler is detached before it is
+                // attached again and every event fires once.
+                ConnectionHandler.StartedEvt -= ConnectionHandler_StartedEvt;
+                ConnectionHandler.StoppedEvt -= ConnectionHandler_StoppedEvt;
+                ConnectionHandler.MessageRecvdEvt -= ConnectionHandler_MessageRecvdEvt;
+                ConnectionHandler.CbmsMessageRecvdEvt -= ConnectionHandler_CbmsMessageRecvdEvt;
+                ConnectionHandler.CbmsCameraStateEvt -= ConnectionHandler_CbmsCameraStateEvt;
                 ConnectionHandler.StartedEvt += ConnectionHandler_StartedEvt;
                 ConnectionHandler.StoppedEvt += ConnectionHandler_StoppedEvt;
                 
