@@ -96,11 +96,16 @@ namespace TELVAREN.BravaFen.Runner
 
         internal async Task SendMessage(MLFEAT_TYPE e, JObject msg)
         {
-            // If Server.SendMessage throws, Release is never reached and every later send waits
-            // forever.
+            // Released even when Server.SendMessage throws, so a failed send holds up no later one.
             await semaphoreSlim.WaitAsync();
-            await Server.SendMessage(e, msg.ToString());
-            semaphoreSlim.Release();
+            try
+            {
+                await Server.SendMessage(e, msg.ToString());
+            }
+            finally
+            {
+                semaphoreSlim.Release();
+            }
         }
 
         public void Start()

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using TELVAREN.BravaFen.Runner.Utils;
 using TELVAREN.BravaFen.Runner;
 using TELVAREN.BravaFen.Runner.Service;
 using Xunit;
@@ -38,6 +41,17 @@ namespace BravaFen.Tests
             _server.ParseCommand("");
 
             Assert.Empty(_raised);
+        }
+
+        [Fact]
+        public async Task ASendThatFailsLeavesTheNextSendFree()
+        {
+            // No program of the feature runs, so the pipe manager refuses the send.
+            await Assert.ThrowsAsync<InvalidOperationException>(() => _server.SendMessage(MLFEAT_TYPE.PEOPLE_COUNT, new JObject()));
+
+            Task next = _server.SendMessage(MLFEAT_TYPE.PEOPLE_COUNT, new JObject());
+            Assert.Same(next, await Task.WhenAny(next, Task.Delay(5000)));
+            await Assert.ThrowsAsync<InvalidOperationException>(() => next);
         }
     }
 }
