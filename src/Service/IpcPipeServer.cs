@@ -141,6 +141,15 @@ namespace TELVAREN.BravaFen.Runner.Service
                         string line = streamReader.ReadLine();
                         Console.WriteLine("read from pipe client: " + line);
 
+                        // No line means the client closed its end: let it go and wait for the
+                        // next one.
+                        if (line == null)
+                        {
+                            namedPipeServer.Disconnect();
+                            namedPipeServer.WaitForConnection();
+                            continue;
+                        }
+
                         MessageReceived?.Invoke(this, line);
                     }
                 }
@@ -174,18 +183,19 @@ namespace TELVAREN.BravaFen.Runner.Service
 
             Stop();
 
+            // Closing the writer flushes it, which only a connected pipe takes, and closing either
+            // stream closes the pipe and with it the client's connection; so the writer goes
+            // first, and only while a client is connected.
+            if (streamWriter != null && namedPipeServer.IsConnected)
+            {
+                streamWriter.Close();
+            }
             if (streamReader != null)
             {
                 streamReader.Close();
             }
-            if (streamWriter != null)
-            {
-                streamWriter.Close();
-            }
             if (namedPipeServer != null)
             {
-                // Disconnect throws InvalidOperationException if no client ever connected.
-                namedPipeServer.Disconnect();
                 namedPipeServer.Dispose();
             }
         }
