@@ -51,7 +51,8 @@ namespace TELVAREN.BravaFen.Runner.Service.Components
                         }
                         catch (Exception ex)
                         {
-                            isFound = false;
+                            // A device whose path cannot be read is passed over.
+                            continue;
                         }                        
                     }
                     return isFound;
@@ -88,7 +89,8 @@ namespace TELVAREN.BravaFen.Runner.Service.Components
                         }
                         catch (Exception ex)
                         {
-                            return null;
+                            // A device whose path cannot be read is passed over.
+                            continue;
                         }
                     }
                     return null;
@@ -147,7 +149,9 @@ namespace TELVAREN.BravaFen.Runner.Service.Components
                 VideoCapturePlayer.NewVideoSample += VideoCapturePlayer_NewVideoSample;
 
                 // Built with a callback, so it starts at once on the player's thread. For example,
-                // 90 seconds gives a 1:30 clip.
+                // 90 seconds gives a 1:30 clip. A recording started again drops its earlier timer
+                // first.
+                KillTimer();
                 _captureTimer = new DispatcherTimer(new TimeSpan(0, 0, _captureSecs),
                     DispatcherPriority.Normal,
                     delegate
@@ -186,17 +190,21 @@ namespace TELVAREN.BravaFen.Runner.Service.Components
         public void Stop(string _id)
         {
             Console.WriteLine("VideoCapture stop");
-            // Disposing and clearing the player on its thread lets a later Start build a fresh
-            // one.
-            this.VideoCapturePlayer.Dispatcher.BeginInvoke(new Action(() =>
+            // A stop before the capture period ends also ends its timer, so that timer cannot stop
+            // a later recording.
+            KillTimer();
+            // The player is taken off the recorder at once, so a Start right after builds a fresh
+            // one, and this one is stopped and disposed on its own thread. With no player there
+            // is nothing to stop.
+            VideoCapturePlayer player = Interlocked.Exchange(ref VideoCapturePlayer, null);
+            if (player == null)
             {
-                if (VideoCapturePlayer != null)
-                {
-                    VideoCapturePlayer.Stop();
-                    VideoCapturePlayer.Dispose();
-
-                    VideoCapturePlayer = null;
-                }
+                return;
+            }
+            player.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                player.Stop();
+                player.Dispose();
 
                 // Raised on the player's dispatcher thread with Success always true, so listeners
                 // must marshal to their own thread.
