@@ -180,13 +180,17 @@ namespace TELVAREN.BravaFen.Runner.Service
 
         /// <summary>
         /// A missing timestamp gives a failure result instead of an exception, including when the
-        /// save has not run yet.
+        /// save has not run yet. The worker writes the results under the queue's lock, so they are
+        /// read under it too.
         /// </summary>
         public SaveMediaResponse FetchResponse(long timestamp)
         {
-            if(responses.ContainsKey(timestamp))
+            lock (_jobs)
             {
-                return responses[timestamp];
+                if(responses.ContainsKey(timestamp))
+                {
+                    return responses[timestamp];
+                }
             }
             return new SaveMediaResponse() { success=false,errorMsg = "Result not created"};
         }
