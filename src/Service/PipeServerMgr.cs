@@ -248,17 +248,25 @@ namespace TELVAREN.BravaFen.Runner.Service
         /// Kills running app(s)
         /// </summary>
         /// <param name="appExecName">Name of the ml app</param>
-        private async void KillApp(string appExecName)
+        private void KillApp(string appExecName)
         {
             var appName = Path.GetFileNameWithoutExtension(appExecName);
             // Matches by process name without extension, so every process with that name is
             // killed, not only ones started here.
             foreach (var proc in Process.GetProcesses().Where(pr => pr.ProcessName == appName))
             {
-                proc.Kill();
+                // The launch waits up to 500 ms for each killed process to end; one that has
+                // exited meanwhile, or may not be killed, is passed over.
+                try
+                {
+                    proc.Kill();
+                    proc.WaitForExit(500);
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex.Message);
+                }
             }
-
-            await Task.Delay(500);
         }
     }
 }
