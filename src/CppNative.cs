@@ -50,8 +50,12 @@ namespace TELVAREN.BravaFen.Runner
         [DllImport("Vibe.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern int SetDynamicCrop(bool value);
 
+        /// <summary>
+        /// A managed Bitmap cannot be a native return value, so the native bitmap comes back as a
+        /// pointer.
+        /// </summary>
         [DllImport("Vibe.dll", CallingConvention = CallingConvention.Cdecl)]
-        public static extern Bitmap GetBitmap();
+        public static extern IntPtr GetBitmap();
 
         /// <summary>
         /// The struct is passed by reference so the native side can fill it in place; its layout
