@@ -311,7 +311,7 @@ namespace TELVAREN.BravaFen.Runner.ViewModel
                     CurrViewModel = new DeviceManagerViewModel();
                     break;
                 case APP_VIEW.PAGE_SETTING:
-                    CurrViewModel = new DeviceManagerViewModel();
+                    CurrViewModel = new AutoStartSettingsViewModel();
                     break;
             }
 
