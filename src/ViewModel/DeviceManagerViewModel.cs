@@ -56,6 +56,7 @@ namespace TELVAREN.BravaFen.Runner.ViewModel
         int _cameraStatusTimerInterval = 5; // in seconds
 
         private int counter = 0;
+        private System.Threading.Thread _statusThread;
         bool camConnected = false;
         bool first = true;
 
@@ -107,14 +108,14 @@ namespace TELVAREN.BravaFen.Runner.ViewModel
             bool conn = CamHelper.IsCameraConnected();
             if (camConnected != conn || first)
             {
+                // A value of -1 means the state is not known yet; the change is left for the next
+                // timer tick, so the UI thread is not held while the driver starts.
+                if (CppNative.IsConnected() == -1)
+                {
+                    return;
+                }
                 first = false;
                 camConnected = conn;
-                // A value of -1 means the state is not known yet; this waits in 1 s steps with no
-                // limit, blocking the calling thread.
-                while (CppNative.IsConnected() == -1) 
-                {
-                    System.Threading.Thread.Sleep(1000);
-                }
 
                 if (CppNative.IsConnected() == 0)  // Not Connected State
                 {
@@ -148,11 +149,14 @@ namespace TELVAREN.BravaFen.Runner.ViewModel
                         GridColor = (Brush)converter.ConvertFromString("#64335AFB");
                     }
                 }
-                // Every state change starts another polling thread, and none of them ever stops,
-                // because nothing in the shown code clears the flag.
+                // One polling thread per page, started on the first change; it runs in the
+                // background, so it does not keep the process alive.
                 _checkLiveStatus = true;
-                System.Threading.Thread status = new System.Threading.Thread(ConnectionStatus);
-                status.Start();
+                if (_statusThread == null)
+                {
+                    _statusThread = new System.Threading.Thread(ConnectionStatus) { IsBackground = true };
+                    _statusThread.Start();
+                }
                 System.Threading.Thread.Sleep(100);
 
                 // The native state can say not connected even when the camera check said
