@@ -10,9 +10,9 @@ namespace TELVAREN.BravaFen.Runner.ViewModel
             object parameter, System.Globalization.CultureInfo culture)
         {
             bool param = (bool)value;
-            // True gives Visible and false gives Hidden, so a hidden element still takes up layout
+            // True gives Hidden and false gives Visible, so a hidden element still takes up layout
             // space.
-            return param == true ? Visibility.Visible : Visibility.Hidden;
+            return param == true ? Visibility.Hidden : Visibility.Visible;
         }
 
         public object ConvertBack(object value, System.Type targetType,
