@@ -110,8 +110,8 @@ namespace TELVAREN.BravaFen.Runner.ViewModel
         }
 
         /// <summary>
-        /// Asks the server whether this machine's id is registered and, if it is, gets a token and
-        /// raises RegisteredDeviceEvent.
+        /// Asks the server whether this machine's id is registered and, if it is, gets a token and,
+        /// when one comes, raises RegisteredDeviceEvent.
         /// </summary>
         private async void Init()
         { 
@@ -129,11 +129,14 @@ namespace TELVAREN.BravaFen.Runner.ViewModel
                 {
                     IsRegisteredDevice = true;
 
-                    // The token result is cast with "as" and read at once, so a failed token
-                    // response that carries other content ends in a null dereference.
+                    // The event that opens the socket link is raised only when a token was had;
+                    // without one the page still shows the registered device.
                     TELVAREN.BravaFen.Runner.Utils.ExtendedAPIResponse generatedToken = await RegisterManagerApiModel.GenerateToken(deviceId);
                     devName = res.data.deviceName;
-                    RegisteredDeviceEvent?.Invoke(this, new RegDeviceData() { IsRegistered = true, DeviceId = res.data.deviceId, DeviceName = res.data.deviceName, DeviceToken = (generatedToken.Content as TokenData).token });
+                    if (generatedToken.Content is TokenData)
+                    {
+                        RegisteredDeviceEvent?.Invoke(this, new RegDeviceData() { IsRegistered = true, DeviceId = res.data.deviceId, DeviceName = res.data.deviceName, DeviceToken = (generatedToken.Content as TokenData).token });
+                    }
                 } 
             }
             // An empty name makes the page fall back to the name kept in the registry.

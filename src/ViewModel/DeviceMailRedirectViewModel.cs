@@ -68,8 +68,9 @@ namespace TELVAREN.BravaFen.Runner.ViewModel
         }
 
         /// <summary>
-        /// async void means exceptions here cannot be awaited by callers. A failed request raises
-        /// DeviceRegisteredEvent with IsRegistered false and an empty token.
+        /// async void means exceptions here cannot be awaited by callers. A failed request, or one
+        /// that gets no token, raises DeviceRegisteredEvent with IsRegistered false and an empty
+        /// token.
         /// </summary>
         public async void PerformRegistration()
         {
@@ -78,9 +79,8 @@ namespace TELVAREN.BravaFen.Runner.ViewModel
             {
                 Console.WriteLine("device register success");
                 var tokenData = await ApiModels.RegisterManagerApiModel.GenerateToken(deviceRegisterDataModel.DeviceId);
-                // This assumes the token response content is a TokenData; any other type gives a
-                // null reference here.
-                RegDeviceData regDeviceData = new RegDeviceData { IsRegistered = true, DeviceId = deviceRegisterDataModel.DeviceId, DeviceToken = (tokenData.Content as TokenData).token };
+                TokenData token = tokenData.Content as TokenData;
+                RegDeviceData regDeviceData = new RegDeviceData { IsRegistered = token != null, DeviceId = deviceRegisterDataModel.DeviceId, DeviceToken = token != null ? token.token : "" };
                 this.DeviceRegisteredEvent?.Invoke(this, regDeviceData);
             }
             else

@@ -137,10 +137,13 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.ViewModel
                     IsRegisteredDevice = true;
 
                     // A token is requested only for a device the server already knows. It is sent
-                    // on together with the id and name from the server.
+                    // on together with the id and name from the server, when one comes.
                     ExtendedAPIResponse responseToken = await RegisterManagerApiModel.GenerateToken(deviceId);
                     deviceName = res.data.deviceName;
-                    RegisteredDeviceEvent?.Invoke(this, new RegDeviceData() { IsRegistered = true, DeviceId = res.data.deviceId, DeviceName=res.data.deviceName, DeviceToken = (responseToken.Content as TokenData).token });
+                    if (responseToken.Content is TokenData)
+                    {
+                        RegisteredDeviceEvent?.Invoke(this, new RegDeviceData() { IsRegistered = true, DeviceId = res.data.deviceId, DeviceName=res.data.deviceName, DeviceToken = (responseToken.Content as TokenData).token });
+                    }
                 }
             }            
             // Runs on every outcome, so there is always a page once the request returns.

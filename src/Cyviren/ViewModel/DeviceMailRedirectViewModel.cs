@@ -73,8 +73,8 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.ViewModel
         }
 
         /// <summary>
-        /// deviceRegisterDataModel must be set first. Only a successful request reports
-        /// IsRegistered = true and carries a token; otherwise the token is an empty string.
+        /// deviceRegisterDataModel must be set first. Only a successful request that also gets a
+        /// token reports IsRegistered = true and carries it; otherwise the token is an empty string.
         /// </summary>
         public async void PerformRegistration()
         {
@@ -83,7 +83,8 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.ViewModel
             {
                 Console.WriteLine("device register success");
                 ExtendedAPIResponse responseToken = await RegisterManagerApiModel.GenerateToken(deviceRegisterDataModel.DeviceId);
-                DeviceRegisteredEvent?.Invoke(this, new RegDeviceData() { IsRegistered = true, DeviceId = deviceRegisterDataModel.DeviceId, DeviceToken = (responseToken.Content as TELVAREN.BravaFen.Runner.Api.TokenData).token});
+                TELVAREN.BravaFen.Runner.Api.TokenData tokenData = responseToken.Content as TELVAREN.BravaFen.Runner.Api.TokenData;
+                DeviceRegisteredEvent?.Invoke(this, new RegDeviceData() { IsRegistered = tokenData != null, DeviceId = deviceRegisterDataModel.DeviceId, DeviceToken = tokenData != null ? tokenData.token : "" });
             } else
             {
                 DeviceRegisteredEvent?.Invoke(this, new RegDeviceData() { IsRegistered = false, DeviceId = deviceRegisterDataModel.DeviceId, DeviceToken = "" });
