@@ -168,13 +168,13 @@ namespace TELVAREN.BravaFen.Runner.ViewModel
 
         /// <summary>
         /// A null address makes IsMatch throw, and the catch turns that into false. The domain part
-        /// accepts lowercase letters only.
+        /// is labels ending in dots, then the top-level name, in either case.
         /// </summary>
         bool IsValidEmail(string email)
         {
             try
             {
-                var regex = new Regex(@"^[a-zA-Z0-9][-a-zA-Z0-9._]+@([-a-z0-9]+.)+[a-z]{2,5}$", RegexOptions.CultureInvariant | RegexOptions.Compiled);
+                var regex = new Regex(@"^[a-zA-Z0-9][-a-zA-Z0-9._]+@([-a-zA-Z0-9]+\.)+[a-zA-Z]{2,5}$", RegexOptions.CultureInvariant | RegexOptions.Compiled);
                 return regex.IsMatch(email);
             }
             catch

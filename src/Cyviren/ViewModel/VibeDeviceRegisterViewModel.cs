@@ -166,7 +166,7 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.ViewModel
         {
             try
             {
-                var r = new System.Text.RegularExpressions.Regex(@"^[a-zA-Z0-9][-a-zA-Z0-9._]+@([-a-z0-9]+.)+[a-z]{2,5}$",
+                var r = new System.Text.RegularExpressions.Regex(@"^[a-zA-Z0-9][-a-zA-Z0-9._]+@([-a-zA-Z0-9]+\.)+[a-zA-Z]{2,5}$",
                     System.Text.RegularExpressions.RegexOptions.Compiled | System.Text.RegularExpressions.RegexOptions.CultureInvariant);
 
                 return r.IsMatch(email);
