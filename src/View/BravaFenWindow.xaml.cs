@@ -65,7 +65,10 @@ namespace TELVAREN.BravaFen.Runner.View
             // return null and the next line throw.
             var rm = System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/" +
             System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Icon/BravaFen24x24.ico"));
-            tbi.Icon = new System.Drawing.Icon(rm.Stream);
+            using (rm.Stream)
+            {
+                tbi.Icon = new System.Drawing.Icon(rm.Stream);
+            }
             tbi.ForceCreate(false);
             tbi.TrayMouseDoubleClick += Tbi_TrayMouseDoubleClick;
             // Left click and double click both go to HandleTrayClick, so one double click can

@@ -88,37 +88,49 @@ namespace TELVAREN.BravaFen.Runner.View
 
         /// <summary>
         /// Paths are relative to the working directory, so a process started from another directory
-        /// gets a FileNotFoundException here and the constructor fails.
+        /// gets a FileNotFoundException here and the constructor fails. Each file is let go once
+        /// its bitmap is copied.
         /// </summary>
         private void LoadThumbnails()
         {
             img = Image.FromFile("ThumbnailOriginalHighlighted.png");
             bmpOrigH = new Bitmap(img);
+            img.Dispose();
             img = Image.FromFile("ThumbnailOriginal.png");
             bmpOrig = new Bitmap(img);
+            img.Dispose();
 
             img = Image.FromFile("ThumbnailGrayHighlighted.png");
             bmpGrayH = new Bitmap(img);
+            img.Dispose();
             img = Image.FromFile("ThumbnailGray.png");
             bmpGray = new Bitmap(img);
+            img.Dispose();
 
             img = Image.FromFile("ThumbnailVividHighlighted.png");
             bmpVividH = new Bitmap(img);
+            img.Dispose();
             img = Image.FromFile("ThumbnailVivid.png");
             bmpVivid = new Bitmap(img);
+            img.Dispose();
 
             img = Image.FromFile("ThumbnailVividWarmHighlighted.png");
             bmpVWarmH = new Bitmap(img);
+            img.Dispose();
             img = Image.FromFile("ThumbnailVividWarm.png");
             bmpVWarm = new Bitmap(img);
+            img.Dispose();
 
             img = Image.FromFile("ThumbnailDramaticHighlighted.png");
             bmpDramaH = new Bitmap(img);
+            img.Dispose();
             img = Image.FromFile("ThumbnailDramatic.png");
             bmpDrama = new Bitmap(img);
+            img.Dispose();
 
             img = Image.FromFile("RestoreIcon.png");
             restoreIcon = new Bitmap(img);
+            img.Dispose();
         }
         public void Start()
         {
@@ -289,7 +301,9 @@ namespace TELVAREN.BravaFen.Runner.View
             {
                 String symLink = a.Get(CaptureDeviceAttributeKeys.SourceTypeVidcapSymbolicLink);
                 cameras.Add(symLink);
+                a.Dispose();
             }
+            attr.Dispose();
 
             return cameras.ToArray();
         }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace SharpDX.MediaFoundation
 {
-    public class MediaAttributes
+    public class MediaAttributes : IDisposable
     {
         private readonly Dictionary<Guid, object> _values;
 
@@ -22,6 +22,14 @@ namespace SharpDX.MediaFoundation
         {
             object value;
             return _values.TryGetValue(key.Guid, out value) ? (T)value : default(T);
+        }
+
+        /// <summary>
+        /// Lets go of the values; nothing native is held here.
+        /// </summary>
+        public void Dispose()
+        {
+            _values.Clear();
         }
     }
 }
