@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
@@ -19,10 +20,18 @@ namespace TELVAREN.BravaFen.Runner.View
         {
             InitializeComponent();
 
-            // start fetching frames a little later
+            // start fetching frames a little later; a grabber that cannot be built or started is
+            // reported here rather than lost in the task
             Task.Delay(200).ContinueWith(_ =>
             {
-                ExclusiveFrameGrabber.Instance.Start();
+                try
+                {
+                    ExclusiveFrameGrabber.Instance.Start();
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("Frame grabber not started: " + ex.Message);
+                }
             });
        }
     }
