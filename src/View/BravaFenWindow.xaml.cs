@@ -239,8 +239,9 @@ namespace TELVAREN.BravaFen.Runner.View
 
         private void BravaFenViewModel_CancelEvt(object sender, bool e)
         {
-            // Cancel ends the process at once with code 0, without normal WPF shutdown.
-            Environment.Exit(0);
+            // Cancel shuts the application down, so the Exit handler in App stops the helper
+            // programs and the native capture.
+            Application.Current.Shutdown();
         }
 
         private void BravaFenViewModel_DeviceManagerInitializedEvent(object sender, bool e)

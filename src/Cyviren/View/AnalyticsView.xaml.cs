@@ -82,8 +82,9 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
 
         private void AnalyticsViewModel_CancelEvt(object sender, bool e)
         {
-            // Ends the process immediately, so the Exit handler cleanup in App does not run.
-            Environment.Exit(0);
+            // Shuts the application down, so the Exit handler in App stops the helper programs
+            // and the native capture.
+            Application.Current.Shutdown();
         }
 
         private void AnalyticsViewModel_DeviceManagerInitializedEvent(object sender, bool e)
