@@ -38,6 +38,7 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
         private MediaFrameReader mediaFrameReaderVibe;
 
         private SemaphoreSlim semaphoreSlim = new SemaphoreSlim(1, 1);
+        private int cleanUpStarted = 0;
 
         public FiltersView()
         {
@@ -269,6 +270,8 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
                     // about once per 16 ms plus encode time. Frames that arrive meanwhile wait
                     // their turn on the semaphore.
                     Thread.Sleep(16);
+                    // The frame is handed back to the reader once it is shown.
+                    mediaframe.Dispose();
                     semaphoreSlim.Release();
 
                     this.Dispatcher.Invoke(() =>
@@ -278,12 +281,12 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
                     sbitem = null;
 
                 }
-                else { semaphoreSlim.Release(); return; }
+                else { mediaframe.Dispose(); semaphoreSlim.Release(); return; }
             }
 
             // This check runs after every frame, including frames that skipped work because
-            // stopExec was already set. CleanUp can therefore be called more than once, and it
-            // tolerates that because it nulls each field after disposing it.
+            // stopExec was already set. CleanUp can therefore be called more than once, and only
+            // its first call does the work.
             if (ViveSettingsView.isSettingsWindowOpen == false)
             {
                 stopExec = true;
@@ -441,10 +444,15 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
 
         /// <summary>
         /// This is async void, so callers return at the first await. Disposal finishes later on its
-        /// own.
+        /// own. Only the first call goes on; a later one would dispose the reader and capture while
+        /// the first call's stop is still pending.
         /// </summary>
         private async void CleanUp()
         {
+            if (Interlocked.Exchange(ref cleanUpStarted, 1) == 1)
+            {
+                return;
+            }
             if (asyncStarted)
             {
                 asyncStarted = false;
