@@ -59,6 +59,7 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
         public int HD_width = 1280, HD_height = 720;
 
         private SemaphoreSlim semaphoreSlim = new SemaphoreSlim(1, 1);
+        private int cleanUpStarted = 0;
 
         private WriteableBitmap wbitmap = new WriteableBitmap(480, 270, 96.0, 96.0, System.Windows.Media.PixelFormats.Bgr32, null);
 
@@ -166,10 +167,12 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
 
                     // Both flags are raised before the stored mirror state is applied. switchCrop
                     // makes the first ManualCropR call skip its extra TurnOffCrop when the stored
-                    // crop type is manual.
+                    // crop type is manual. dontMirror keeps MirrorFrame from moving the restored
+                    // box and applying the stored mirror again while the box is ticked here.
                     dontMirror = true;
                     switchCrop = true;
                     Mirror.IsChecked = ExclusiveFrameGrabber.Instance.GetMirror();
+                    dontMirror = false;
                     RestoreICON.Source = BitmapToImageSource(ExclusiveFrameGrabber.Instance.restoreIcon);
                 });
 
@@ -284,6 +287,7 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
 
                 if (softwareBitmapVibe == null)
                 {
+                    mediaFrameReferenceVibe.Dispose();
                     semaphoreSlim.Release();
                     return;
                 }
@@ -316,6 +320,8 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
                     });
 
                 }
+                // The frame is handed back to the reader once it is shown.
+                mediaFrameReferenceVibe.Dispose();
                 semaphoreSlim.Release();
                 softwareBitmapVibe = null;
 
@@ -494,6 +500,9 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
                 };
                 Canvas.SetLeft(rect, left);
                 Canvas.SetTop(rect, top);
+                // The box's shown position, which a click without a drag saves and a mirror flips.
+                CanvasLeft = left;
+                CanvasTop = top;
                 rect.MouseLeftButtonDown += Rect1_MouseDown;
                 rect.MouseMove += Rectangle_MouseMove_1;
                 rect.MouseUp += Rect1_MouseUp;
@@ -612,7 +621,7 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
 
         private void MirrorFrame(object sender, EventArgs e)
         {
-            if (ViveSettingsView.isSettingsWindowOpen)
+            if (ViveSettingsView.isSettingsWindowOpen && !dontMirror)
             {
                 ExclusiveFrameGrabber.Instance.SetMirror(Mirror.IsChecked == true);
 
@@ -620,9 +629,8 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
                 if (rect != null)
                 {
                     // The box position is mirrored across the 480-wide preview. For a 320-wide box
-                    // at left 40, the new left is 480 - 40 - 320 = 120. This uses CanvasLeft,
-                    // which holds the last dragged position, not the position the box was placed
-                    // at.
+                    // at left 40, the new left is 480 - 40 - 320 = 120. CanvasLeft holds where the
+                    // box was placed or last dragged.
                     CanvasLeft = 480 - CanvasLeft - rect.Width;
                     rect.SetValue(Canvas.LeftProperty, CanvasLeft);
                 }
@@ -824,8 +832,13 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
 
         private async void CleanUp()
         {
-            // The reader is stopped only once, because the flag is cleared first. The 2500 ms
-            // sleep blocks the calling thread before the reader and capture are disposed.
+            // Frame handlers on several threads may call this; only the first call goes on, so
+            // nothing is disposed while its stop is pending and the reader is stopped once. The
+            // 2500 ms sleep blocks the calling thread before the reader and capture are disposed.
+            if (Interlocked.Exchange(ref cleanUpStarted, 1) == 1)
+            {
+                return;
+            }
             if (asyncStarted)
             {
                 asyncStarted = false;
