@@ -122,31 +122,34 @@ namespace TELVAREN.BravaFen.Runner.Service.Components
             {
                 VideoCapturePlayer = new VideoCapturePlayer();
             }
+            // The setup works on this player even when a Stop takes it off the recorder before
+            // the setup runs.
+            VideoCapturePlayer player = VideoCapturePlayer;
 
             // The player runs its DirectShow graph on its own STA dispatcher thread, and every
             // later call on the player is queued through that Dispatcher.
-            VideoCapturePlayer.EnsureThread(ApartmentState.STA);
+            player.EnsureThread(ApartmentState.STA);
 
-            VideoCapturePlayer.Dispatcher.BeginInvoke(new System.Action(() =>
+            player.Dispatcher.BeginInvoke(new System.Action(() =>
             {
                 currFilename = StorageUtil.GetStoragePath(_sid);
-                VideoCapturePlayer.FileName = currFilename;
+                player.FileName = currFilename;
 
-                VideoCapturePlayer.VideoCaptureDevice = CBMSDevice;
+                player.VideoCaptureDevice = CBMSDevice;
 
-                List<Resolution> reses = MultimediaUtil.GetAllAvailableResolution(VideoCapturePlayer.VideoCaptureDevice).ToList();
+                List<Resolution> reses = MultimediaUtil.GetAllAvailableResolution(player.VideoCaptureDevice).ToList();
                 // Takes the first entry with the greatest width, and its height with it. For
                 // example, given 640x480 and 1280x720, 1280x720 is chosen.
                 var res = reses.FirstOrDefault(p => p.Width == reses.Max(r => r.Width));
 
-                VideoCapturePlayer.DesiredWidth = res.Width;
-                VideoCapturePlayer.DesiredHeight = res.Height;
-                VideoCapturePlayer.UseYuv = false;
+                player.DesiredWidth = res.Width;
+                player.DesiredHeight = res.Height;
+                player.UseYuv = false;
                 // Truncates the rate, so 29.97 becomes 29.
-                VideoCapturePlayer.FPS = (int)_fps;
+                player.FPS = (int)_fps;
 
-                VideoCapturePlayer.Play();
-                VideoCapturePlayer.NewVideoSample += VideoCapturePlayer_NewVideoSample;
+                player.Play();
+                player.NewVideoSample += VideoCapturePlayer_NewVideoSample;
 
                 // Built with a callback, so it starts at once on the player's thread. For example,
                 // 90 seconds gives a 1:30 clip. A recording started again drops its earlier timer
