@@ -48,6 +48,7 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
             FontFamily = Application.Current.Resources["Poppins"] as FontFamily;
             InitializeComponent();
             var iconStream = Application.GetResourceStream(new Uri("pack://application:,,,/TELVAREN.BravaFen.Runner;component/Icon/BravaFen24x24.ico")).Stream;
+            iconStream.Dispose();
 
             _deviceManager = new DeviceManager();
             _deviceManager.serverRegisteredEvt += _deviceManager_serverRegisteredEvt;
