@@ -1,15 +1,5 @@
 namespace TELVAREN.BravaFen.Runner.Service.EventArguments
 {
-    /// <summary>
-    /// NONE is not zero, so default(SENSING_STATE) matches no named member.
-    /// </summary>
-    public enum SENSING_STATE
-    {
-        PROGRESS = 0x1111,
-        COMPLETE = 0x1112,
-        NONE = 0x1113
-    }
-
     // Declare the delegate (if using non-generic pattern).
     public delegate void SensingStatusEventHandler(object source, SensingStatusEventArgs args);
 }
