@@ -13,16 +13,6 @@ using System.Windows;
 namespace TELVAREN.BravaFen.Runner
 {
     /// <summary>
-    /// Carries a command and its text payload; defaults are CMD_NONE and an empty string, so
-    /// handlers never see null.
-    /// </summary>
-    public class REventArgs
-    {
-        public RCommand Cmd { get; set; } = RCommand.CMD_NONE;
-        public string Value { get; set; } = string.Empty;
-    }
-
-    /// <summary>
     /// Bridges the local pipe server and the UI; it parses JSON from helper processes and raises
     /// typed events for frame requests and per-feature analysis results.
     /// </summary>

@@ -10,17 +10,6 @@ using System.Threading;
 namespace TELVAREN.BravaFen.Runner.Service
 {
     /// <summary>
-    /// One pending write. The stream is read from its start, so its position when queued does not
-    /// matter.
-    /// </summary>
-    public class DbSaveItem
-    {
-        public string sessionId;
-        public Stream stream;
-        public long timestamp;
-        public DB_DATA_TYPE type;
-    }
-    /// <summary>
     /// Owns three SQLite files in one folder: frames, audio and mask images. Each operation opens
     /// its own short-lived connection instead of holding one open.
     /// </summary>

@@ -8,19 +8,6 @@ using Woof.Ipc;
 
 namespace TELVAREN.BravaFen.Runner.Service
 {
-    public class Data
-    {
-        [JsonProperty("key")] public string key;
-        [JsonProperty("value")] public string value;
-    }
-
-    [JsonObject]
-    public class CommCmd
-    {
-        [JsonProperty("type")] public string type;
-        [JsonProperty("data")] public List<Data> data;
-    }
-
     public class RunnerCommClient : IDisposable
     {
         private IpcClient Client;

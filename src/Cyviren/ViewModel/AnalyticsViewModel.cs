@@ -8,17 +8,6 @@ using System.Windows.Input;
 namespace TELVAREN.BravaFen.Runner.Cyviren.ViewModel
 {
     /// <summary>
-    /// Result of a registration or existence check, passed to listeners of RegisteredDeviceEvent.
-    /// </summary>
-    public class RegDeviceData
-    {
-        public string DeviceId;
-        public string DeviceName;
-        public string DeviceToken;
-        public bool IsRegistered;
-    }
-
-    /// <summary>
     /// Hosts the analytics page. It swaps among the register, mail-redirect and device-manager
     /// child view models and re-raises their events as its own.
     /// </summary>

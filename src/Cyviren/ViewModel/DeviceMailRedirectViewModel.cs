@@ -6,17 +6,6 @@ using System.Windows.Input;
 
 namespace TELVAREN.BravaFen.Runner.Cyviren.ViewModel
 {
-    /// <summary>
-    /// Form data passed from the register page to the mail page, and back again when the email is
-    /// changed.
-    /// </summary>
-    public class DeviceRegisterDataModel
-    {
-        public string EmailAddress;
-        public string DeviceName;
-        public string DeviceId;
-    }
-
     public class DeviceMailRedirectViewModel : ViewModelBase
     {
         public event EventHandler<DeviceRegisterDataModel> ChangedEmailEvt;

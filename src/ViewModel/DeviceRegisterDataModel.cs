@@ -1,0 +1,9 @@
+namespace TELVAREN.BravaFen.Runner.ViewModel
+{
+    public class DeviceRegisterDataModel
+    {
+        public string EmailAddress;
+        public string DeviceName;
+        public string DeviceId;
+    }
+}
