@@ -30,9 +30,9 @@ namespace BravaFen.Tests
         [Fact]
         public void StoresEachKindInItsOwnDatabase()
         {
-            Assert.True(_handler.SaveMediaStream2("s1", new MemoryStream(new byte[] { 1, 2 }), 1, DB_DATA_TYPE.TYPE_IMAGE).success);
-            Assert.True(_handler.SaveMediaStream2("s1", new MemoryStream(new byte[] { 3 }), 2, DB_DATA_TYPE.TYPE_AUDIO).success);
-            Assert.True(_handler.SaveMediaStream2("s1", new MemoryStream(new byte[] { 4 }), 3, DB_DATA_TYPE.TYPE_MASK_IMAGE).success);
+            Assert.True(_handler.SaveMediaStream("s1", new MemoryStream(new byte[] { 1, 2 }), 1, DB_DATA_TYPE.TYPE_IMAGE).success);
+            Assert.True(_handler.SaveMediaStream("s1", new MemoryStream(new byte[] { 3 }), 2, DB_DATA_TYPE.TYPE_AUDIO).success);
+            Assert.True(_handler.SaveMediaStream("s1", new MemoryStream(new byte[] { 4 }), 3, DB_DATA_TYPE.TYPE_MASK_IMAGE).success);
 
             using (var db = new SQLiteConnection(string.Format("{0}\\{1}", _location, "frames.db")))
             {
@@ -52,7 +52,7 @@ namespace BravaFen.Tests
         [Fact]
         public void EmptyStreamIsAFailureAndStoresNothing()
         {
-            SaveMediaResponse response = _handler.SaveMediaStream2("s1", new MemoryStream(), 1, DB_DATA_TYPE.TYPE_IMAGE);
+            SaveMediaResponse response = _handler.SaveMediaStream("s1", new MemoryStream(), 1, DB_DATA_TYPE.TYPE_IMAGE);
 
             Assert.False(response.success);
             Assert.Equal("stream null!", response.errorMsg);

@@ -31,7 +31,7 @@ namespace TELVAREN.BravaFen.Runner.Service
             {
                 using (MemoryStream clip = await RecordClip())
                 {
-                    saved = _dbHandler.SaveMediaStream2(item.SessionId, clip, item.Timestamp, DB_DATA_TYPE.TYPE_AUDIO).success;
+                    saved = _dbHandler.SaveMediaStream(item.SessionId, clip, item.Timestamp, DB_DATA_TYPE.TYPE_AUDIO).success;
                 }
             }
             catch (Exception ex)

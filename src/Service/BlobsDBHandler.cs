@@ -159,7 +159,7 @@ namespace TELVAREN.BravaFen.Runner.Service
                     }
 
                     DbSaveItem itm = _jobs.Dequeue();
-                    res =SaveMediaStream2(itm.sessionId, itm.stream, itm.timestamp, itm.type);
+                    res =SaveMediaStream(itm.sessionId, itm.stream, itm.timestamp, itm.type);
                     // Results are keyed by timestamp; a later item with the same timestamp
                     // overwrites the earlier result, and entries are never removed.
                     responses[itm.timestamp] = res;
@@ -185,7 +185,7 @@ namespace TELVAREN.BravaFen.Runner.Service
         }
 
 
-        public SaveMediaResponse SaveMediaStream2(string sessionId,Stream stream, long timestamp, DB_DATA_TYPE type)
+        public SaveMediaResponse SaveMediaStream(string sessionId,Stream stream, long timestamp, DB_DATA_TYPE type)
         {
             
             try

@@ -35,7 +35,7 @@ namespace TELVAREN.BravaFen.Runner.Service
                     {
                         frame.Save(image, ImageFormat.Jpeg);
                         DB_DATA_TYPE type = item.MlFeatType == MLFEAT_TYPE.FACE_MASK_DETECTION_APP ? DB_DATA_TYPE.TYPE_MASK_IMAGE : DB_DATA_TYPE.TYPE_IMAGE;
-                        saved = _dbHandler.SaveMediaStream2(item.SessionId, image, item.Timestamp, type).success;
+                        saved = _dbHandler.SaveMediaStream(item.SessionId, image, item.Timestamp, type).success;
                     }
                 }
             }
