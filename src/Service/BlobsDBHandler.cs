@@ -19,9 +19,9 @@ namespace TELVAREN.BravaFen.Runner.Service
         public string FrameDBBlobName { get; set; }
         public string AudioDBBlobName { get; set; }
         public string MaskDBBlobName { get; set; }
-        private string frameBlobDbName { get; set; }
-        private string maskBlobDbName { get; set; }
-        private string audioBlobDbName { get; set; }
+        private string frameBlobDbPath { get; set; }
+        private string maskBlobDbPath { get; set; }
+        private string audioBlobDbPath { get; set; }
 
         private Queue<DbSaveItem> _jobs = new Queue<DbSaveItem>();
 
@@ -37,21 +37,21 @@ namespace TELVAREN.BravaFen.Runner.Service
 
             // Paths use a backslash separator, so with location "C:\\db" and name "f.db" the path
             // is "C:\\db\\f.db".
-            frameBlobDbName = string.Format("{0}\\{1}", DBLocation, FrameDBBlobName);
-            audioBlobDbName = string.Format("{0}\\{1}", DBLocation, AudioDBBlobName);
-            maskBlobDbName = string.Format("{0}\\{1}", DBLocation, MaskDBBlobName);
+            frameBlobDbPath = string.Format("{0}\\{1}", DBLocation, FrameDBBlobName);
+            audioBlobDbPath = string.Format("{0}\\{1}", DBLocation, AudioDBBlobName);
+            maskBlobDbPath = string.Format("{0}\\{1}", DBLocation, MaskDBBlobName);
 
             // CreateTable creates a missing table and leaves an existing one in place, so repeated
             // construction keeps stored rows.
-            using (var db = new SQLiteConnection(frameBlobDbName, true))
+            using (var db = new SQLiteConnection(frameBlobDbPath, true))
             {
                 db.CreateTable<BlobMediaStorage>();
             }
-            using (var db = new SQLiteConnection(audioBlobDbName, true))
+            using (var db = new SQLiteConnection(audioBlobDbPath, true))
             {
                 db.CreateTable<BlobAudioStorage>();
             }
-            using (var db = new SQLiteConnection(maskBlobDbName, true))
+            using (var db = new SQLiteConnection(maskBlobDbPath, true))
             {
                 db.CreateTable<BlobMediaStorage>();
             }
@@ -63,19 +63,19 @@ namespace TELVAREN.BravaFen.Runner.Service
         /// </summary>
         public void RegainDBSize()
         {
-            using (var db = new SQLiteConnection(frameBlobDbName, true) )
+            using (var db = new SQLiteConnection(frameBlobDbPath, true) )
             {
-                int res = db.Execute("vacuum");
+                db.Execute("vacuum");
 
             }
-            using (var db = new SQLiteConnection(audioBlobDbName, true))
+            using (var db = new SQLiteConnection(audioBlobDbPath, true))
             {
-                int res = db.Execute("vacuum");
+                db.Execute("vacuum");
 
             }
-            using (var db = new SQLiteConnection(maskBlobDbName, true))
+            using (var db = new SQLiteConnection(maskBlobDbPath, true))
             {
-                int res = db.Execute("vacuum");
+                db.Execute("vacuum");
 
             }
         }
@@ -200,26 +200,23 @@ namespace TELVAREN.BravaFen.Runner.Service
                 }
 
 
-                long dbTimeStamp = timestamp;
-                string dbSessionId = sessionId;
-
                 stream.Seek(0, SeekOrigin.Begin);
                 // The length is cast to int, so a stream over 2 GB does not fit in one read.
-                byte[] tmp = (new BinaryReader(stream)).ReadBytes((int)stream.Length);
+                byte[] blob = (new BinaryReader(stream)).ReadBytes((int)stream.Length);
 
                 int noOfRowsAdded = 0;
 
                 switch (type)
                 {
                     case DB_DATA_TYPE.TYPE_AUDIO:
-                        using (var db = new SQLiteConnection(audioBlobDbName, true))
+                        using (var db = new SQLiteConnection(audioBlobDbPath, true))
                         {
                             db.BeginTransaction();
                             BlobAudioStorage blobStorage = new BlobAudioStorage()
                             {
-                                Timestamp = dbTimeStamp,
-                                SessionId = dbSessionId,
-                                AudioBlob = tmp,
+                                Timestamp = timestamp,
+                                SessionId = sessionId,
+                                AudioBlob = blob,
                                 SamplingRate = 44100
                             };
                             // Each insert is committed in its own transaction, so a failure leaves
@@ -229,28 +226,28 @@ namespace TELVAREN.BravaFen.Runner.Service
                         }
                         break;
                     case DB_DATA_TYPE.TYPE_IMAGE:
-                        using (var db = new SQLiteConnection(frameBlobDbName, true))
+                        using (var db = new SQLiteConnection(frameBlobDbPath, true))
                         {
                             db.BeginTransaction();
                             BlobMediaStorage blobStorage = new BlobMediaStorage()
                             {
-                                Timestamp = dbTimeStamp,
-                                SessionId = dbSessionId,
-                                ImageBlob = tmp
+                                Timestamp = timestamp,
+                                SessionId = sessionId,
+                                ImageBlob = blob
                             };
                             noOfRowsAdded = db.Insert(blobStorage);
                             db.Commit();
                         }
                         break;
                     case DB_DATA_TYPE.TYPE_MASK_IMAGE:
-                        using (var db = new SQLiteConnection(maskBlobDbName, true))
+                        using (var db = new SQLiteConnection(maskBlobDbPath, true))
                         {
                             db.BeginTransaction();
                             BlobMediaStorage blobStorage = new BlobMediaStorage()
                             {
-                                Timestamp = dbTimeStamp,
-                                SessionId = dbSessionId,
-                                ImageBlob = tmp
+                                Timestamp = timestamp,
+                                SessionId = sessionId,
+                                ImageBlob = blob
                             };
                             noOfRowsAdded = db.Insert(blobStorage);
                             db.Commit();
