@@ -45,7 +45,7 @@ namespace TELVAREN.BravaFen.Runner.View
             BravaFenViewModel.DeviceManagerInitializedEvent += BravaFenViewModel_DeviceManagerInitializedEvent;
             BravaFenViewModel.OpenCamSettingsEvent += BravaFenViewModel_OpenCamSettingsEvent;
             BravaFenViewModel.OnShowAnalyticsEvent += BravaFenViewModel_OnShowAnalyticsEvent;
-            BravaFenViewModel.OpenAutoStartsettingsEvent += BravaFenViewModel_OpenAutoStartsettingsEvent;
+            BravaFenViewModel.OpenAutoStartSettingsEvent += BravaFenViewModel_OpenAutoStartSettingsEvent;
             BravaFenViewModel.StartAnalysisEvent += BravaFenViewModel_StartAnalysisEvent;
             BravaFenViewModel.SwitchBackEvent += BravaFenViewModel_SwitchBackEvent;
             BravaFenViewModel.OnHelpCommandEvt += BravaFenViewModel_OnHelpCmdEvt;
@@ -150,7 +150,7 @@ namespace TELVAREN.BravaFen.Runner.View
             BravaFenViewModel.DeviceManagerInitializedEvent += BravaFenViewModel_DeviceManagerInitializedEvent;
             BravaFenViewModel.OpenCamSettingsEvent += BravaFenViewModel_OpenCamSettingsEvent;
             BravaFenViewModel.OnShowAnalyticsEvent += BravaFenViewModel_OnShowAnalyticsEvent;
-            BravaFenViewModel.OpenAutoStartsettingsEvent += BravaFenViewModel_OpenAutoStartsettingsEvent;
+            BravaFenViewModel.OpenAutoStartSettingsEvent += BravaFenViewModel_OpenAutoStartSettingsEvent;
             BravaFenViewModel.StartAnalysisEvent += BravaFenViewModel_StartAnalysisEvent;
             BravaFenViewModel.SwitchBackEvent += BravaFenViewModel_SwitchBackEvent;
             BravaFenViewModel.OnHelpCommandEvt += BravaFenViewModel_OnHelpCmdEvt;
@@ -284,7 +284,7 @@ namespace TELVAREN.BravaFen.Runner.View
             _deviceManager.EnableAll();
         }
 
-        private void BravaFenViewModel_OpenAutoStartsettingsEvent(object sender, EventArgs e)
+        private void BravaFenViewModel_OpenAutoStartSettingsEvent(object sender, EventArgs e)
         {
             Cyviren.View.ViveSettingsView viveSettings = new Cyviren.View.ViveSettingsView();
             viveSettings.ShowDialog();

@@ -24,7 +24,7 @@ namespace TELVAREN.BravaFen.Runner.ViewModel
         public event EventHandler<bool> DeviceManagerInitializedEvent;
         public event EventHandler OpenCamSettingsEvent;
         public event EventHandler OnShowAnalyticsEvent;
-        public event EventHandler OpenAutoStartsettingsEvent;
+        public event EventHandler OpenAutoStartSettingsEvent;
         public event EventHandler StartAnalysisEvent;
         public event EventHandler SwitchBackEvent;
 
@@ -167,7 +167,7 @@ namespace TELVAREN.BravaFen.Runner.ViewModel
         /// Wires the new page's events to this class. Handlers are never removed, so an old page
         /// stays subscribed after a switch.
         /// </summary>
-        private void SubcribeToEvents(ViewModelBase viewModel)
+        private void SubscribeToEvents(ViewModelBase viewModel)
         {
             // The type is tested on the argument but the cast is on _currViewModel; the two must
             // stay the same object, which SwitchToUIPage ensures.
@@ -237,7 +237,7 @@ namespace TELVAREN.BravaFen.Runner.ViewModel
 
         private void BravaFenViewModel_OpenAutostartSettingsEvent(object sender, EventArgs e)
         {
-            OpenAutoStartsettingsEvent?.Invoke(this, null);
+            OpenAutoStartSettingsEvent?.Invoke(this, null);
         }
 
         private void BravaFenViewModel_OnShowAnalyticsEvent(object sender, EventArgs e)
@@ -321,7 +321,7 @@ namespace TELVAREN.BravaFen.Runner.ViewModel
             // Recorded after the switch so the same-page check uses the page just shown.
             currAppView = _view;
 
-            SubcribeToEvents(CurrViewModel);
+            SubscribeToEvents(CurrViewModel);
         }
 
         /// <summary>

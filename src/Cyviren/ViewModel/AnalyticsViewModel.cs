@@ -18,7 +18,7 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.ViewModel
         public event EventHandler<bool> DeviceManagerInitializedEvent;
         public event EventHandler OpenCamSettingsEvent;
         public event EventHandler OnShowAnalyticsEvent;
-        public event EventHandler OpenAutoStartsettingsEvent;
+        public event EventHandler OpenAutoStartSettingsEvent;
         public event EventHandler StartAnalysisEvent;
         public event EventHandler SwitchBackEvent;
         public event EventHandler OnHelpCommandEvt;
@@ -164,7 +164,7 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.ViewModel
         /// Attaches to the child just created by SwitchToUIPage. At this point _currViewModel and
         /// viewModel are the same object.
         /// </summary>
-        void SubcribeToEvents(ViewModelBase viewModel)
+        void SubscribeToEvents(ViewModelBase viewModel)
         {
             if (viewModel is VibeDeviceManagerViewModel)
             {
@@ -228,7 +228,7 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.ViewModel
         }
         private void AnalyticsViewModel_OpenAutostartSettingsEvent(object sender, EventArgs e)
         {
-            OpenAutoStartsettingsEvent?.Invoke(this, null);
+            OpenAutoStartSettingsEvent?.Invoke(this, null);
         }
         private void AnalyticsViewModel_OpenCameraSettingEvent(object sender, EventArgs e)
         {
@@ -297,7 +297,7 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.ViewModel
                     break;
             }
             currAppView = _view;
-            SubcribeToEvents(CurrAnalyticsViewModel);
+            SubscribeToEvents(CurrAnalyticsViewModel);
         }
 
         /// <summary>
