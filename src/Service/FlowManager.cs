@@ -173,9 +173,8 @@ namespace TELVAREN.BravaFen.Runner.Service
         private void ConnectionHandler_CbmsCameraStateEvt(SocketIOClient.Arguments.ResponseArgs args)
         {
             Console.WriteLine("ConnectionHandler_CbmsCameraStateEvt text:" + args.Text);
-            // Parse throws on empty or non-JSON text, and the parsed object is not used beyond
-            // this line.
-            JObject tmpObj = JObject.Parse(args.Text);
+            // Parse throws on empty or non-JSON text; the parsed object is not used.
+            JObject.Parse(args.Text);
         }
 
         private void ConnectionHandler_CbmsMessageRecvdEvt(SocketIOClient.Arguments.ResponseArgs args)
@@ -208,20 +207,20 @@ namespace TELVAREN.BravaFen.Runner.Service
 
             // The message text must be a JSON object; a null Type or Data on a parsed message
             // leads to an exception in the checks below.
-            var tmpObj = Newtonsoft.Json.JsonConvert.DeserializeObject<RegisterDataRespModel>(args.Text);
+            var message = Newtonsoft.Json.JsonConvert.DeserializeObject<RegisterDataRespModel>(args.Text);
 
-            if(tmpObj != null)
+            if(message != null)
             {
 
                 // Only registration and device-status messages are acted on; any other type is
                 // ignored without a log entry.
-                if(tmpObj.Type.Equals("DEVICE_REGISTRATION"))
+                if(message.Type.Equals("DEVICE_REGISTRATION"))
                 {
                     //continue registration process
-                    serverRegisteredEvt?.Invoke(this, tmpObj.Data.Registered) ;
+                    serverRegisteredEvt?.Invoke(this, message.Data.Registered) ;
                 }
                 else
-                if(tmpObj.Type.Equals("GET_DEVICE_STATUS"))
+                if(message.Type.Equals("GET_DEVICE_STATUS"))
                 {
                     //server requested device status
                     onGetDeviceRequest?.Invoke(this, null);
@@ -242,10 +241,10 @@ namespace TELVAREN.BravaFen.Runner.Service
         {
 
             JObject jobj = new JObject();
-            // A result whose enum value is 0 is sent as code 2011 and any other value as 2000.
+            // A failed capture is sent as code 2011 and a good one as 2000.
             // Requests are queued with CAPTURE_FAILED, so the code depends on what the task writes
             // back before DoneEvt.
-            jobj.Add("code", (( (int) e.FrameCapResult == 0) ? 2011: 2000));
+            jobj.Add("code", ((e.FrameCapResult == eFrameCapResult.CAPTURE_FAILED) ? 2011: 2000));
             jobj.Add("time", e.Timestamp);
             jobj.Add("session_id", e.SessionId);
             // All three done handlers send the same message shape and differ only in the task that
@@ -259,7 +258,7 @@ namespace TELVAREN.BravaFen.Runner.Service
         {
 
             JObject jobj = new JObject();
-            jobj.Add("code", (((int)e.FrameCapResult == 0) ? 2011 : 2000));
+            jobj.Add("code", ((e.FrameCapResult == eFrameCapResult.CAPTURE_FAILED) ? 2011 : 2000));
             jobj.Add("time", e.Timestamp);
             jobj.Add("session_id", e.SessionId);
             jobj.Add("start_meeting", true);
@@ -272,7 +271,7 @@ namespace TELVAREN.BravaFen.Runner.Service
         {
 
             JObject jobj = new JObject();
-            jobj.Add("code", (((int)e.FrameCapResult == 0) ? 2011 : 2000));
+            jobj.Add("code", ((e.FrameCapResult == eFrameCapResult.CAPTURE_FAILED) ? 2011 : 2000));
             jobj.Add("time", e.Timestamp);
             jobj.Add("session_id", e.SessionId);
             jobj.Add("start_meeting", true);
