@@ -118,11 +118,11 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
                 }
             });
             
-            var vibeGrab = await MediaFrameSourceGroup.FindAllAsync();
-            if (vibeGrab.Count != 0)
+            var allGroups = await MediaFrameSourceGroup.FindAllAsync();
+            if (allGroups.Count != 0)
             {
                 // Groups without a color source are dropped, so sourceInfo is never null below.
-                var vibecameraGroups = vibeGrab.Select(g => new
+                var eligibleGroups = allGroups.Select(g => new
                 {
                     g,
                     sourceInfo = g.SourceInfos.FirstOrDefault((info) =>
@@ -133,21 +133,21 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
                 .ToList();
 
                 // If no device name contains "Vibe", the id stays a single space.
-                string vibesliceString = " ";
-                var vibedevices = await DeviceInformation.FindAllAsync(DeviceClass.VideoCapture);
-                foreach (DeviceInformation device in vibedevices)
+                string deviceId = " ";
+                var devices = await DeviceInformation.FindAllAsync(DeviceClass.VideoCapture);
+                foreach (DeviceInformation device in devices)
                 {
                     // If several devices match, the last one wins.
                     if (device.Name.Contains("Vibe"))
                     {
-                        vibesliceString = device.Id;
+                        deviceId = device.Id;
                     }
                 }
 
                 MediaFrameSourceGroup VibeselectedGroup = null;
                 MediaFrameSourceInfo VibeselectedSourceInfo = null;
 
-                foreach (var item in vibecameraGroups)
+                foreach (var item in eligibleGroups)
                 {
                     // The same rule applies here: the last matching group is kept. If none
                     // matches, no capture is started and the preview stays blank.
@@ -162,7 +162,7 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
                 {
                     Vibesettings = new MediaCaptureInitializationSettings()
                     {
-                        VideoDeviceId = vibesliceString,
+                        VideoDeviceId = deviceId,
                         SourceGroup = VibeselectedGroup,
                         SharingMode = MediaCaptureSharingMode.SharedReadOnly,
                         StreamingCaptureMode = StreamingCaptureMode.Video,
@@ -221,9 +221,9 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
                 }
 
                 VideoMediaFrame videoframe = mediaframe?.VideoMediaFrame;
-                SoftwareBitmap sbitem = videoframe?.SoftwareBitmap;
+                SoftwareBitmap softwareBitmap = videoframe?.SoftwareBitmap;
 
-                if (sbitem != null)
+                if (softwareBitmap != null)
                 {
 
                     using (InMemoryRandomAccessStream stream = new InMemoryRandomAccessStream())
@@ -233,7 +233,7 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
                         encoder.BitmapTransform.ScaledHeight = 270;
                         encoder.BitmapTransform.ScaledWidth = 480;
 
-                        encoder.SetSoftwareBitmap(sbitem);
+                        encoder.SetSoftwareBitmap(softwareBitmap);
                         await encoder.FlushAsync();
 
                         // The previous frame's GDI+ bitmap is released before it is replaced, so
@@ -278,7 +278,7 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
                     {
 
                     });
-                    sbitem = null;
+                    softwareBitmap = null;
 
                 }
                 else { mediaframe.Dispose(); semaphoreSlim.Release(); return; }

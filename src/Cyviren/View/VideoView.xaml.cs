@@ -195,11 +195,11 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
                 .Where(g => g.SourceInfo != null)
                 .ToList();
 
-            var groups = await DeviceInformation.FindAllAsync(DeviceClass.VideoCapture);
+            var devices = await DeviceInformation.FindAllAsync(DeviceClass.VideoCapture);
             // If no capture device name contains "Vibe", the single space is kept as the device
             // id. When several match, the last one found wins.
             var deviceId = " ";
-            foreach (var device in groups)
+            foreach (var device in devices)
             {
                 if (device.Name.Contains("Vibe"))
                 {
@@ -242,9 +242,8 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
                 if (mCapVibe.FrameSources.TryGetValue(sourceInfo.Id,
                     out var frameSourceVibe))
                 {
-                    var mediaFrameReaderVibe =
+                    mediaFrameReaderVibe =
                         await mCapVibe.CreateFrameReaderAsync(frameSourceVibe, MediaEncodingSubtypes.Argb32);
-                    this.mediaFrameReaderVibe = mediaFrameReaderVibe;
                     mediaFrameReaderVibe.FrameArrived += ColorFrameReader_FrameArrivedVibe;
                     // The flag is set before StartAsync so that CleanUp knows to stop the reader
                     // even if it runs while start is still pending.
@@ -486,9 +485,9 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
                 ExclusiveFrameGrabber.Instance.SetStretch(CBOX_Stretch.IsChecked == true);
                 ExclusiveFrameGrabber.Instance.SetDynamicCrop(false);
                 // Preview coordinates are scaled from 480x270 to 1920x1080 (x4). For example, a
-                // box left at 40 and top at 30 gives a crop origin of 160,120. The 720 and 1280
-                // crop size matches the HD_height and HD_width arguments used on mouse-up.
-                ExclusiveFrameGrabber.Instance.ManualCrop(X * FHD_width / 480, Y * FHD_height / 270, 720, 1280);
+                // box left at 40 and top at 30 gives a crop origin of 160,120. The crop size is
+                // HD, as on mouse-up.
+                ExclusiveFrameGrabber.Instance.ManualCrop(X * FHD_width / 480, Y * FHD_height / 270, HD_height, HD_width);
 
                 rect = new Rectangle
                 {
@@ -503,9 +502,9 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
                 // The box's shown position, which a click without a drag saves and a mirror flips.
                 CanvasLeft = left;
                 CanvasTop = top;
-                rect.MouseLeftButtonDown += Rect1_MouseDown;
-                rect.MouseMove += Rectangle_MouseMove_1;
-                rect.MouseUp += Rect1_MouseUp;
+                rect.MouseLeftButtonDown += Rect_MouseDown;
+                rect.MouseMove += Rect_MouseMove;
+                rect.MouseUp += Rect_MouseUp;
 
                 // The box is only shown in original-ratio mode, and only when the canvas is empty,
                 // so the same box is never added twice.
@@ -641,7 +640,7 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
 
         }
 
-        private void Rect1_MouseDown(object sender, MouseButtonEventArgs e)
+        private void Rect_MouseDown(object sender, MouseButtonEventArgs e)
         {
             if (ViveSettingsView.isSettingsWindowOpen)
             {
@@ -655,7 +654,7 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
             }
         }
 
-        private void Rectangle_MouseMove_1(object sender, MouseEventArgs e)
+        private void Rect_MouseMove(object sender, MouseEventArgs e)
         {
             if (ViveSettingsView.isSettingsWindowOpen)
             {
@@ -712,7 +711,7 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
             }
         }
 
-        private void Rect1_MouseUp(object sender, MouseButtonEventArgs e)
+        private void Rect_MouseUp(object sender, MouseButtonEventArgs e)
         {
             if (ViveSettingsView.isSettingsWindowOpen)
             {
