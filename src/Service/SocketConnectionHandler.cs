@@ -207,9 +207,9 @@ namespace TELVAREN.BravaFen.Runner.Service
                     // Connected afterwards.
                     break;
                 }
-                catch (WebSocketException woaex)
+                catch (WebSocketException webSocketException)
                 {
-                    Console.WriteLine(woaex.Message);
+                    Console.WriteLine(webSocketException.Message);
 
                     await Task.Delay(2000);
                 }

@@ -125,9 +125,9 @@ namespace TELVAREN.BravaFen.Runner.ViewModel
             Console.WriteLine("ValueChanged of slider");
             if (obj is CameraProperty)
             {
-                var tmpProp = obj as CameraProperty;
-                Console.WriteLine("ValueChanged slider from camera prop: " + tmpProp.Id + " value:" + tmpProp.Value);
-                SaveCamProperty(tmpProp, tmpProp.Value);
+                var property = obj as CameraProperty;
+                Console.WriteLine("ValueChanged slider from camera prop: " + property.Id + " value:" + property.Value);
+                SaveCamProperty(property, property.Value);
             }
         }
 

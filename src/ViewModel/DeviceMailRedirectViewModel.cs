@@ -78,8 +78,8 @@ namespace TELVAREN.BravaFen.Runner.ViewModel
             if (response.IsSuccessStatusCode)
             {
                 Console.WriteLine("device register success");
-                var tokenData = await ApiModels.RegisterManagerApiModel.GenerateToken(deviceRegisterDataModel.DeviceId);
-                TokenData token = tokenData.Content as TokenData;
+                var tokenResponse = await ApiModels.RegisterManagerApiModel.GenerateToken(deviceRegisterDataModel.DeviceId);
+                TokenData token = tokenResponse.Content as TokenData;
                 RegDeviceData regDeviceData = new RegDeviceData { IsRegistered = token != null, DeviceId = deviceRegisterDataModel.DeviceId, DeviceToken = token != null ? token.token : "" };
                 this.DeviceRegisteredEvent?.Invoke(this, regDeviceData);
             }

@@ -70,7 +70,7 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.ViewModel
                 var res = response.Content as TELVAREN.BravaFen.Runner.Api.DeviceExistsResponse;
                 if (res.data.deviceExist)
                 {
-                    ExtendedAPIResponse responseToken = await RegisterManagerApiModel.GenerateToken(deviceId);
+                    await RegisterManagerApiModel.GenerateToken(deviceId);
                     deviceName = res.data.deviceName;
                 }
             }

@@ -159,7 +159,7 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.ViewModel
         {
             WarningMsg = string.Empty;
 
-            IsRegisterDeviceEnabled = (IsValidEmail(EmailAddress) && !string.IsNullOrEmpty(DeviceName) && IsPolicyAccepted) ? true : false;
+            IsRegisterDeviceEnabled = IsValidEmail(EmailAddress) && !string.IsNullOrEmpty(DeviceName) && IsPolicyAccepted;
         }
 
         bool IsValidEmail(string email)
