@@ -72,10 +72,10 @@ namespace TELVAREN.BravaFen.Runner
         {
             ExclusiveFrameGrabber.Instance.checkCameraConnection = false;
             DeviceManagerViewModel._checkLiveStatus = false;
-            TELVAREN.BravaFen.Runner.Utils.ProcessExtensions.KillApp("bravaFen_cpu.exe");
-            TELVAREN.BravaFen.Runner.Utils.ProcessExtensions.KillApp("people_detection_app.exe");
+            ProcessExtensions.KillApp("bravaFen_cpu.exe");
+            ProcessExtensions.KillApp("people_detection_app.exe");
             CppNative.Stop();
-            TELVAREN.BravaFen.Runner.Utils.ProcessExtensions.KillApp("TELVAREN.BravaFen.Runner.exe");
+            ProcessExtensions.KillApp("TELVAREN.BravaFen.Runner.exe");
         }
 
     }

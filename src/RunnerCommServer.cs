@@ -46,7 +46,7 @@ namespace TELVAREN.BravaFen.Runner
             ParseCommand(e);
         }
 
-        private void Server_ClientDisconnected(object sender, Utils.MLFEAT_TYPE e)
+        private void Server_ClientDisconnected(object sender, MLFEAT_TYPE e)
         {
             System.Console.WriteLine("Client disconnected app:" + e.ToString());
         }
@@ -55,7 +55,7 @@ namespace TELVAREN.BravaFen.Runner
         /// async void, because it is an event handler; an exception thrown by SendMessage here is
         /// not observed by the raiser.
         /// </summary>
-        private async void Server_ClientConnected(object sender, Utils.MLFEAT_TYPE e)
+        private async void Server_ClientConnected(object sender, MLFEAT_TYPE e)
         {
             System.Console.WriteLine("Client connected app:" + e.ToString());
             var json = new JObject();

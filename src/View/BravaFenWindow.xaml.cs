@@ -382,7 +382,7 @@ namespace TELVAREN.BravaFen.Runner.View
         private void BravaFenViewModel_OnHelpCmdEvt(object sender, EventArgs e)
         {
             Console.WriteLine("BravaFenViewModel_OnHelpCmdEvt");
-            TELVAREN.BravaFen.Runner.Utils.NetworkHelper.OpenExternalBrowser(UrlUtils.HelpUrl, usingChrome: true);
+            NetworkHelper.OpenExternalBrowser(UrlUtils.HelpUrl, usingChrome: true);
         }
         protected override void OnClosing(CancelEventArgs e)
         {

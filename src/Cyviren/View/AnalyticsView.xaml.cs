@@ -112,7 +112,7 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
         private void AnalyticsViewModel_OnHelpCmdEvt(object sender, EventArgs e)
         {
             Console.WriteLine("BravaFenViewModel_OnHelpCmdEvt");
-            TELVAREN.BravaFen.Runner.Utils.NetworkHelper.OpenExternalBrowser(TELVAREN.BravaFen.Runner.Utils.UrlUtils.HelpUrl, true);
+            NetworkHelper.OpenExternalBrowser(UrlUtils.HelpUrl, true);
         }
 
         private void AnalyticsViewModel_CamStateChangedEvent(object sender, bool e)
