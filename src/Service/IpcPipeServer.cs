@@ -55,15 +55,15 @@ namespace TELVAREN.BravaFen.Runner.Service
             PipeName = _pipename;
             Type = _type;
 
-            var ps = new PipeSecurity();
+            var pipeSecurity = new PipeSecurity();
             // Grants read/write only to the current domain user, so processes under other accounts
             // cannot open the pipe.
-            ps.AddAccessRule(new PipeAccessRule(Environment.UserDomainName + "\\" + Environment.UserName, PipeAccessRights.ReadWrite, System.Security.AccessControl.AccessControlType.Allow));
+            pipeSecurity.AddAccessRule(new PipeAccessRule(Environment.UserDomainName + "\\" + Environment.UserName, PipeAccessRights.ReadWrite, System.Security.AccessControl.AccessControlType.Allow));
 
             // Allows one instance, so only one client may attach to this pipe name; message mode
             // with 64 KB in and out buffers.
             namedPipeServer = NamedPipeServerStreamAcl.Create(PipeName, PipeDirection.InOut, 1,
-                PipeTransmissionMode.Message, PipeOptions.Asynchronous, 65536, 65536, ps);
+                PipeTransmissionMode.Message, PipeOptions.Asynchronous, 65536, 65536, pipeSecurity);
             streamReader = new StreamReader(namedPipeServer);
             backgroundWorker = new BackgroundWorker();
             backgroundWorker.DoWork += BackgroundWorker_DoWork;

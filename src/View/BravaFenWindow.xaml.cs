@@ -63,11 +63,11 @@ namespace TELVAREN.BravaFen.Runner.View
             tbi = new H.NotifyIcon.TaskbarIcon();
             // Pack URI into this assembly's own resources; a missing icon makes GetResourceStream
             // return null and the next line throw.
-            var rm = System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/" +
+            var iconResource = System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/" +
             System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Icon/BravaFen24x24.ico"));
-            using (rm.Stream)
+            using (iconResource.Stream)
             {
-                tbi.Icon = new System.Drawing.Icon(rm.Stream);
+                tbi.Icon = new System.Drawing.Icon(iconResource.Stream);
             }
             tbi.ForceCreate(false);
             tbi.TrayMouseDoubleClick += Tbi_TrayMouseDoubleClick;

@@ -137,13 +137,13 @@ namespace TELVAREN.BravaFen.Runner.Service.Components
 
                 player.VideoCaptureDevice = CBMSDevice;
 
-                List<Resolution> reses = MultimediaUtil.GetAllAvailableResolution(player.VideoCaptureDevice).ToList();
+                List<Resolution> resolutions = MultimediaUtil.GetAllAvailableResolution(player.VideoCaptureDevice).ToList();
                 // Takes the first entry with the greatest width, and its height with it. For
                 // example, given 640x480 and 1280x720, 1280x720 is chosen.
-                var res = reses.FirstOrDefault(p => p.Width == reses.Max(r => r.Width));
+                var resolution = resolutions.FirstOrDefault(p => p.Width == resolutions.Max(r => r.Width));
 
-                player.DesiredWidth = res.Width;
-                player.DesiredHeight = res.Height;
+                player.DesiredWidth = resolution.Width;
+                player.DesiredHeight = resolution.Height;
                 player.UseYuv = false;
                 // Truncates the rate, so 29.97 becomes 29.
                 player.FPS = (int)_fps;
