@@ -8,6 +8,7 @@ using System.IO;
 using System.Management;
 using System.Runtime.InteropServices;
 using SharpDX.MediaFoundation;
+using TELVAREN.BravaFen.Runner.Utils;
 
 namespace TELVAREN.BravaFen.Runner.View
 {
@@ -237,10 +238,10 @@ namespace TELVAREN.BravaFen.Runner.View
             int loopCount = 0;
             while (deviceIndex == -1 && loopCount < 5)
             {
-                deviceIndex = GetCameraIndexForPartVIDPID("VID_0BDA&PID_5942");
+                deviceIndex = GetCameraIndexForPartVIDPID(CamHelper.CBMS_CAMERA_DEVICE1_PATH);
                 if (deviceIndex == -1)
                 {
-                    deviceIndex = GetCameraIndexForPartVIDPID("VID_1BCF&PID_2283");
+                    deviceIndex = GetCameraIndexForPartVIDPID(CamHelper.CBMS_CAMERA_DEVICE2_PATH);
                 }
                 if (deviceIndex == -1)
                 {
