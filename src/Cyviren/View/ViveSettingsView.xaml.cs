@@ -22,8 +22,8 @@ namespace TELVAREN.BravaFen.Runner.Cyviren.View
             // A background thread polls the device every 2 seconds. Once CppNative.IsConnected
             // returns 0, it closes the window through the dispatcher, because Close must run on
             // the UI thread.
-            System.Threading.Thread m = new System.Threading.Thread(new System.Threading.ThreadStart(ConnectionStatus));
-            m.Start();
+            System.Threading.Thread statusThread = new System.Threading.Thread(new System.Threading.ThreadStart(ConnectionStatus));
+            statusThread.Start();
         }
         void ConnectionStatus()
         {
